@@ -146,10 +146,14 @@ namespace daldenia.PSResourceLib.Notify
         public bool Freezed { get; private set; }
 
         /// <summary>
-        /// Freezed is never set here, so BaseBounds keeps tracking ClientRectangle.
+        /// Keeps the current client rectangle at ratio 1 as BaseBounds, so later sizes stretch the
+        /// drawing.
         /// </summary>
         public void Freeze(float sizeRatio)
         {
+            var rec = ClientRectangle;
+            BaseBounds = new Rectangle(rec.X, rec.Y, (int)(rec.Width / sizeRatio), (int)(rec.Height / sizeRatio));
+            Freezed = true;
         }
 
         #region member variables
