@@ -26,7 +26,8 @@ namespace daldenia.PSResourceLib.Notify.Example
             int volume = 20;
             volumePanel.SetVolume(mute, volume);
 
-            // Shown only once the view is on screen, so the stacks see which panels are visible.
+            // Shown once the view is on screen, so the stacks see which panels are visible; the text
+            // panel makes its handle to measure itself, and under Mono it must join a view that has one.
             form.Shown += (sender, e) =>
             {
                 manager.SetProgramNotify(new MessageNotifyPanel(NotifyType.ProgramInfo, "Now playing: the evening news", "Channel 4"));
