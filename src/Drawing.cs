@@ -91,6 +91,7 @@ namespace daldenia.PSResourceLib
             public void Dispose()
             {
                 g_.Clip = oldClip_;
+                oldClip_.Dispose();
             }
 
             #region member variables

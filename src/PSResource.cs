@@ -118,8 +118,8 @@ namespace daldenia.PSResourceLib
     }
 
     /// <summary>
-    /// A control's props, kept as strings and parsed on each call by the framework's type
-    /// converters with the invariant culture.
+    /// A control's props, kept as strings and parsed on first use by the framework's type
+    /// converters with the invariant culture, so a panel's paint reuses the parsed font.
     /// </summary>
     public class ResProps
     {
@@ -170,12 +170,19 @@ namespace daldenia.PSResourceLib
 
         private T get<T>(string name)
         {
-            return Convert<T>(values_[name]);
+            object value;
+            if (!parsed_.TryGetValue(name, out value))
+            {
+                value = Convert<T>(values_[name]);
+                parsed_.Add(name, value);
+            }
+            return (T)value;
         }
 
         #region member variables
 
         private Dictionary<string, string> values_ = new Dictionary<string, string>();
+        private Dictionary<string, object> parsed_ = new Dictionary<string, object>();
 
         #endregion
     }
