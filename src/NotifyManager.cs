@@ -477,10 +477,6 @@ namespace daldenia.PSResourceLib.Notify
                     notifyData_.Remove(nsd);
                     closed = true;
                 }
-                if (closed)
-                {
-                    raiseNotifyClosed();
-                }
 
                 checkRunTimer();
             }
@@ -506,7 +502,6 @@ namespace daldenia.PSResourceLib.Notify
                     nsd.Notify.Dispose();
                     closed = true;
                 }
-                raiseNotifyClosed();
             }
 
             return closed;

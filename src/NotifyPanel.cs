@@ -70,11 +70,14 @@ namespace daldenia.PSResourceLib.Notify
             if (DesignMode)
             {
                 graphics.FillRectangle(SystemBrushes.Control, ourClientRec);
-                graphics.DrawString(
-                    "NofityPanel",
-                    new Font(FontFamily.GenericSansSerif, 10),
-                    Brushes.Gray,
-                    new Point());
+                using (var font = new Font(FontFamily.GenericSansSerif, 10))
+                {
+                    graphics.DrawString(
+                        "NofityPanel",
+                        font,
+                        Brushes.Gray,
+                        new Point());
+                }
                 return;
             }
 

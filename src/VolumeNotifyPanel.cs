@@ -107,9 +107,9 @@ namespace daldenia.PSResourceLib.Notify
                     Rectangle valueBkgndRec = valueRes_.Bounds;
                     GraphicsLib.DrawImage(g, valueBkgndRec, valueBkgndImage);
 
-                    // Nothing is filled at zero or below, so the clip width never goes negative
-                    // for a range starting at 0.
-                    if (volume_ > 0)
+                    // Nothing is filled at the minimum or below, so the clip width never goes
+                    // negative.
+                    if (volume_ > minVolume_)
                     {
                         Rectangle imageRec = GraphicsLib.AddMargin(valueBkgndRec, valueRes_.Props.GetMargin("valueMargin"));
                         Rectangle clipRec = imageRec;

@@ -117,7 +117,7 @@ namespace daldenia.PSResourceLib.Tests
                 manager.ShowNotify(5, second, (int)NotifyHideReason.User);
                 Assert.True(first.IsDisposed);
                 Assert.Same(second, manager.GetNotify(5));
-                Assert.NotEqual(0, host.Closed);
+                Assert.Equal(1, host.Closed);
 
                 var own = new MessageNotifyPanel(NotifyType.Error, "own");
                 int id = manager.ShowNotify(own);
@@ -140,26 +140,29 @@ namespace daldenia.PSResourceLib.Tests
                 var byPanel = new MessageNotifyPanel(NotifyType.Notify, "by panel");
                 manager.ShowNotify(byPanel);
                 int custom = manager.ShowNotify(new MessageNotifyPanel(NotifyType.Error, "custom"), 7);
+                manager.ShowNotify(new MessageNotifyPanel(NotifyType.Error, "custom too"), 7);
                 // A message is always kept until closed, whatever reason it is shown with.
                 int message = manager.ShowNotify(NotifyType.Message, "message", null, (int)NotifyHideReason.Timeout);
 
+                // Each call that closes something raises NotifyClosed once.
                 manager.HideNotify(byId);
+                Assert.Equal(1, host.Closed);
                 manager.HideNotify(byPanel);
                 Assert.Null(manager.GetNotify(byId));
                 Assert.True(byPanel.IsDisposed);
                 manager.HideNotifyByReason(7);
                 Assert.Null(manager.GetNotify(custom));
+                Assert.Equal(3, host.Closed);
                 manager.HideNotifyByReason((int)NotifyHideReason.Timeout);
                 Assert.NotNull(manager.GetNotify(message));
                 manager.HideNotify(info);
                 Assert.False(info.Visible);
                 Assert.False(info.IsDisposed);
-                int closed = host.Closed;
-                Assert.NotEqual(0, closed);
+                Assert.Equal(4, host.Closed);
 
                 manager.HideAllNotify();
                 Assert.Null(manager.GetNotify(message));
-                Assert.True(host.Closed > closed);
+                Assert.Equal(5, host.Closed);
             }
         }
 
@@ -173,7 +176,7 @@ namespace daldenia.PSResourceLib.Tests
                 panel.PerformClick();
                 Assert.Null(host.Manager.GetNotify(id));
                 Assert.True(panel.IsDisposed);
-                Assert.NotEqual(0, host.Closed);
+                Assert.Equal(1, host.Closed);
             }
         }
 
