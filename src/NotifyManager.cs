@@ -79,7 +79,7 @@ namespace daldenia.PSResourceLib.Notify
             notifyInterval_ = res.Props.GetInt("notifyInterval");
         }
 
-        #region IDispose
+        #region IDisposable
 
         /// <summary>
         /// Only the program-info and volume panels are disposed here; notices in notifyData_ are
