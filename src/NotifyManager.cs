@@ -317,12 +317,11 @@ namespace daldenia.PSResourceLib.Notify
             switch (notify.NotifyType)
             {
             case NotifyType.Notify:
-                // Notify and Error notices use the program-info display time; all constants are
-                // 5000 ms.
-                hideTime = NotifyManager.PROGRAMINFO_SHOW_TIME;
+                // Notify notices use the program-info display time.
+                hideTime = PROGRAMINFO_SHOW_TIME;
                 break;
             case NotifyType.Error:
-                hideTime = NotifyManager.PROGRAMINFO_SHOW_TIME;
+                hideTime = ERROR_NOTIFY_SHOW_TIME;
                 break;
             case NotifyType.Message:
                 hideTime = -1;
