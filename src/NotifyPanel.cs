@@ -83,8 +83,7 @@ namespace daldenia.PSResourceLib.Notify
 
             // The panel is composed at BaseBounds size and then stretched onto the client
             // rectangle, so a frozen base size scales the drawing.
-            var ourBounds = BaseBounds;
-            using (var img = new Bitmap(ourBounds.Width, BaseBounds.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
+            using (var img = new Bitmap(BaseBounds.Width, BaseBounds.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb))
             using (var imageGraphics = Graphics.FromImage(img))
             {
                 if (bkgndImage_ != null)
